@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 namespace Dropbox
 {
-    /// <summary>Sign in and Sign out close it with Retry, so that it is shown again, refreshed.</summary>
     public class AccountForm : Form
     {
         Label _statusLabel;
@@ -72,9 +71,6 @@ namespace Dropbox
             this.ClientSize = new Size(360, 95);
             this.Controls.AddRange(new Control[] { this._statusLabel, this._signInButton, this._signOutButton, this._closeButton });
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.StartPosition = FormStartPosition.CenterParent;
             this.Text = Properties.Resources.MenuItemAccount;
             this.VisibleChanged += new EventHandler(this.AccountForm_VisibleChanged);
             this.ResumeLayout(false);

@@ -10,12 +10,8 @@ namespace Dropbox
 
         DropboxClient _client;
 
-        public void Initialize(DropboxClient client)
-        {
-            _client = client;
-        }
+        public void Initialize(DropboxClient client) => _client = client;
 
-        /// <summary>The account's top-level folders; none when they can't be fetched.</summary>
         public string[] GetFolders()
         {
             ListFolderResult result = null;

@@ -13,7 +13,6 @@ namespace Dropbox
 
         public DropboxClient Client => new DropboxClient(PreferencesManager.Preferences.AccessToken);
 
-        /// <summary>Asks for the authorization code and exchanges it for the token kept in the preferences.</summary>
         public bool Login()
         {
             var flow = new PKCEOAuthFlow();

@@ -19,7 +19,6 @@ namespace Dropbox
         public static Preferences Preferences { get; set; } = new Preferences();
         static string FilePath => Path.Combine(Directory, "Preferences.xml");
 
-        /// <summary>The defaults where there is no file yet.</summary>
         public static void Read()
         {
             if (!File.Exists(FilePath))

@@ -4,7 +4,6 @@ namespace Dropbox
 {
     public static class RequestManager
     {
-        /// <summary>The message of the last failed request, shown in the upload settings dialog.</summary>
         public static string LastError { get; private set; }
 
         public static bool DoRequest(Action request)
@@ -21,9 +20,6 @@ namespace Dropbox
             }
         }
 
-        public static void Reset()
-        {
-            LastError = null;
-        }
+        public static void Reset() => LastError = null;
     }
 }

@@ -23,22 +23,12 @@ namespace Dropbox
 
         public UploaderReturn Result { get; private set; }
 
-        public void SetAsyncOutput(ISnagItAsyncOutput asyncOutput)
-        {
-            _asyncOutput = asyncOutput;
-        }
+        public void SetAsyncOutput(ISnagItAsyncOutput asyncOutput) => _asyncOutput = asyncOutput;
 
-        public void SetStatusReporter(ISnagitStatusReporterOutput statusReporter, bool isFromEditor)
-        {
-            _statusReporter = isFromEditor ? statusReporter : null;
-        }
+        public void SetStatusReporter(ISnagitStatusReporterOutput statusReporter, bool isFromEditor) => _statusReporter = isFromEditor ? statusReporter : null;
 
-        public void CancelUpload()
-        {
-            _cancel = true;
-        }
+        public void CancelUpload() => _cancel = true;
 
-        /// <summary>Returns when the upload has ended; Result tells whether to try again.</summary>
         public void BeginUpload(string filePath, string fileName, DropboxClient client, bool isVideo)
         {
             string path = PreferencesManager.Preferences.Folder + "/" + fileName + Path.GetExtension(filePath);
@@ -73,7 +63,6 @@ namespace Dropbox
                 _asyncOutput?.OutputComplete(false);
         }
 
-        // Runs on a worker and closes the progress window when it ends; false when cancelled.
         bool Upload(string filePath, string path, DropboxClient client)
         {
             try
@@ -113,7 +102,7 @@ namespace Dropbox
             }
             catch (System.ComponentModel.Win32Exception)
             {
-                // Mono's shell execute does not reach the desktop's handler.
+                // Mono's shell execute misses the desktop's handler.
                 Process.Start("xdg-open", _link);
             }
         }

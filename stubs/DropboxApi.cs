@@ -1,11 +1,8 @@
-// Stand-in for the Dropbox.Api library (no registry serves it), shaped like its calls. The account is the folder
-// DROPBOX_ROOT (default: one in the temp folder) with a quota of DROPBOX_QUOTA bytes (default 2 GiB). Sign-in
-// stands in for the sign-in service: any non-empty code gives a new token.
+// Stand-in for Dropbox.Api (no registry serves it). The account is the folder DROPBOX_ROOT with a quota of
+// DROPBOX_QUOTA bytes (default 2 GiB); sign-in stands in for the service: any non-empty code gives a token.
 using Dropbox.Api.Files;
-using Dropbox.Api.Sharing;
 using Dropbox.Api.Users;
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -30,7 +27,7 @@ namespace Dropbox.Api
     public class PKCEOAuthFlow
     {
         public Uri GetAuthorizeUri(OAuthResponseType oauthResponseType, string clientId) =>
-            new Uri("https://www.dropbox.com/oauth2/authorize?response_type=code&client_id=" + clientId);
+            new Uri("https://www.dropbox.com/oauth2/authorize?client_id=" + clientId);
 
         public Task<OAuth2Response> ProcessCodeFlowAsync(string code, string appKey) => Task.Run(() =>
             code == "" ? throw new ApiException<string>("invalid_grant") : new OAuth2Response { AccessToken = Guid.NewGuid().ToString() });
@@ -62,18 +59,18 @@ namespace Dropbox.Api.Files
     public class CommitInfo { public string Path; public CommitInfo(string path) { Path = path; } }
     public class UploadSessionCursor { public string SessionId; public UploadSessionCursor(string sessionId, ulong offset) { SessionId = sessionId; } }
     public class Metadata { public bool IsFolder; public string PathDisplay; }
-    public class ListFolderResult { public IList<Metadata> Entries; }
+    public class ListFolderResult { public Metadata[] Entries; }
 
     public class FilesUserRoutes
     {
-        // An open session gathers its chunks in a file in the temp folder, outside the account.
+        // A session's chunks gather outside the account.
         static string SessionFile(string sessionId) => Path.GetTempPath() + "upload-session-" + sessionId;
 
         public Task<UploadSessionStartResult> UploadSessionStartAsync() => Task.Run(() =>
         {
-            var result = new UploadSessionStartResult { SessionId = Guid.NewGuid().ToString() };
-            File.WriteAllBytes(SessionFile(result.SessionId), new byte[0]);
-            return result;
+            var id = Guid.NewGuid().ToString();
+            File.WriteAllBytes(SessionFile(id), new byte[0]);
+            return new UploadSessionStartResult { SessionId = id };
         });
 
         public Task UploadSessionAppendV2Async(UploadSessionCursor cursor, bool close = false, Stream body = null) => Task.Run(() =>
@@ -94,13 +91,10 @@ namespace Dropbox.Api.Files
         public Task<ListFolderResult> ListFolderAsync(string path) => Task.Run(() => new ListFolderResult
         {
             Entries = new DirectoryInfo(DropboxClient.LocalPath(path)).EnumerateFileSystemInfos()
-                .Select(i => new Metadata { IsFolder = i is DirectoryInfo, PathDisplay = path + "/" + i.Name }).ToList()
+                .Select(i => new Metadata { IsFolder = i is DirectoryInfo, PathDisplay = path + "/" + i.Name }).ToArray()
         });
     }
-}
 
-namespace Dropbox.Api.Sharing
-{
     public class SharedLinkMetadata { public string Url; }
 
     public class SharingUserRoutes

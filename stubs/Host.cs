@@ -1,6 +1,5 @@
-// Stand-in for the screen-capture host: it loads the plug-in as the host does through COM, and does the host's
-// part. Host.exe [FILE [ID...]]: FILE becomes the shared document, copied to a temp file named by a new GUID;
-// each ID is a menu item, "toast" a click on the host's notification; with no ID, Output.
+// Stand-in for the capture host. Host.exe [FILE [ID...]]: FILE is copied to a GUID-named temp file, the shared
+// document; an ID is a menu item or "toast", a click on the notification; no ID: Output.
 using SNAGITLib;
 using System;
 using System.IO;
@@ -39,12 +38,10 @@ public class Host : ISnagIt, ISnagIt2, ISnagItDocument2, ISnagItAsyncOutput, ISn
         var plugin = host.Load(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/DropboxOutput");
         Console.WriteLine(plugin.GetOutputMenuData());
         foreach (var id in args.Skip(1))
-        {
             if (id == "toast")
                 plugin.ToasterClicked();
             else
                 plugin.SelectOutputMenuItem(id);
-        }
         if (args.Length < 2)
             plugin.Output();
         plugin.TerminateComponent(componentTerminateType.terminateTypeNormal);

@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.WindowsAPICodePack.Taskbar (no registry serves it): the Windows 7 taskbar's progress.
+// Stand-in for Microsoft.WindowsAPICodePack.Taskbar (no registry serves it).
 using System;
 
 namespace Microsoft.WindowsAPICodePack.Taskbar

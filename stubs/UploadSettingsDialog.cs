@@ -1,4 +1,4 @@
-// Stand-in for the upload settings dialog: the real one is WPF, which Mono lacks, so this is Windows Forms.
+// Stand-in for the WPF upload settings dialog, in Windows Forms: Mono has no WPF.
 using System.Windows.Forms;
 
 namespace TechSmith.WPF

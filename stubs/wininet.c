@@ -1,4 +1,4 @@
-/* Stand-in for wininet.dll under Mono: connected when a network interface other than loopback is up. */
+/* Stand-in for wininet.dll: connected when an interface other than loopback is up. */
 #include <ifaddrs.h>
 #include <net/if.h>
 
