@@ -111,11 +111,12 @@ public class CDropboxTests : Host, ISnagitStatusReporterOutput
     [Fact]
     public void DeleteConditionallyDeletesOnlyTempFilesWhenAsked()
     {
-        var kept = AppDomain.CurrentDomain.BaseDirectory + "kept.png";
+        var kept = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/kept.png";
         File.WriteAllText(kept, "");
         CDropbox.DeleteConditionally(true, kept);
         CDropbox.DeleteConditionally(false, SharedDocumentFile);
         Assert.True(File.Exists(kept) && File.Exists(SharedDocumentFile));
+        File.Delete(kept);
     }
 
     [Fact]
