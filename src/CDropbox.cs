@@ -168,6 +168,7 @@ namespace Dropbox
             SpaceUsage userInfo = null;
             if (!RequestManager.DoRequest(() => { userInfo = client.Users.GetSpaceUsageAsync().Result; }))
             {
+                DeleteConditionally(isImage, fileFullPath);
                 MessageBox.Show(Properties.Resources.ErrorDropboxCommunicatingBody, Properties.Resources.ErrorDropboxCommunicatingHeader, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }

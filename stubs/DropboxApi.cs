@@ -63,7 +63,6 @@ namespace Dropbox.Api.Files
 
     public class FilesUserRoutes
     {
-        // A session's chunks gather outside the account.
         static string SessionFile(string sessionId) => Path.GetTempPath() + "upload-session-" + sessionId;
 
         public Task<UploadSessionStartResult> UploadSessionStartAsync() => Task.Run(() =>
@@ -73,7 +72,7 @@ namespace Dropbox.Api.Files
             return new UploadSessionStartResult { SessionId = id };
         });
 
-        public Task UploadSessionAppendV2Async(UploadSessionCursor cursor, bool close = false, Stream body = null) => Task.Run(() =>
+        public Task UploadSessionAppendV2Async(UploadSessionCursor cursor, Stream body = null) => Task.Run(() =>
         {
             using (var file = new FileStream(SessionFile(cursor.SessionId), FileMode.Append))
                 body?.CopyTo(file);
