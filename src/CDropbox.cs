@@ -190,7 +190,7 @@ namespace Dropbox
             _uploader = new Uploader();
             _uploader.SetAsyncOutput(_snagit as ISnagItAsyncOutput);
             // IsFromEditor is only available through ISnagIt2; other hosts report false.
-            _uploader.SetStatusReporter(_snagit as ISnagitStatusReporterOutput, _snagit is ISnagIt2 ? (_snagit as ISnagIt2).IsFromEditor : false );
+            _uploader.SetStatusReporter(_snagit as ISnagitStatusReporterOutput, _snagit is ISnagIt2 snagIt2 && snagIt2.IsFromEditor);
             Uploader.UploaderReturn result = Uploader.UploaderReturn.None;
             // Any result other than Done starts the upload again. RetryUploadSettings first
             // reopens the settings dialog with the current name.
