@@ -310,7 +310,7 @@ namespace Dropbox
             if (Guid.TryParse(fileName, out guid) || isInTempFolder)
             {
                 var info = new FileInfo(filePath);
-                fileName = $"{info.CreationTime.ToString(@"yyyy'-'MM'-'dd'_'HH'-'mm'-'ss")}";
+                fileName = info.CreationTime.ToString(@"yyyy'-'MM'-'dd'_'HH'-'mm'-'ss");
             }
             return fileName;
         }
